@@ -37,10 +37,9 @@ public class MenuController : MonoBehaviour {
   
             entrance.enabled = false;
         locale = GameObject.FindGameObjectWithTag("Localization").GetComponent<LocalizationScript>();
-        // Both reads use the "lastUnlockedLevel" key, but with different defaults, so the prize
-        // shows when exactly level 1 is stored.
+        // The prize shows once StatueScript.FinishLevel has stored that level 12 was won.
         LastUnlockedLevel = PlayerPrefs.GetInt("lastUnlockedLevel", 1);
-        gamecompleted = PlayerPrefs.GetInt("lastUnlockedLevel", 0);
+        gamecompleted = PlayerPrefs.GetInt("gameCompleted", 0);
         if (gamecompleted == 1)
         {
             prize.SetActive(true);
