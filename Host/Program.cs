@@ -1,7 +1,6 @@
-// The start, doing Unity's part, since Unity is not here. It registers a layout per scene with the
-// stand-in's LoadLevel (scenes are not written: it creates only the objects and the inspector values
-// that the scripts read), plays the player's gaze as Unity's eye raycaster would, and Main plays one
-// round: the menu, level 1, and back to the menu.
+// The start, doing Unity's part: a layout per scene for the stand-in's LoadLevel, with only the
+// objects and inspector values the scripts read; the player's gaze, as Unity's eye raycaster casts
+// it; and Main, one round from the menu through level 1 and back.
 using System;
 using System.Linq;
 using System.Reflection;
@@ -95,9 +94,9 @@ public static class Host
         sounds.AddComponent<AudioSource>();
 
         MenuController menu = Make("Menu", Vector3.zero).AddComponent<MenuController>();
-        menu.normal = new Material("normal");
-        menu.selected = new Material("selected");
-        menu.transparent = new Material("transparent");
+        menu.normal = new Material();
+        menu.selected = new Material();
+        menu.transparent = new Material();
         menu.Buttons = new GameObject[13];
         menu.Meshes = new MeshRenderer[13];
         menu.TileScripts = new TileScript[13];
@@ -127,7 +126,7 @@ public static class Host
             menu.hiddenObjects[i] = hidden.AddComponent<HiddenObjectScript>();
             menu.hiddenObjects[i].number = i;
             menu.hiddenObjects[i].menuController = menu;
-            menu.hiddenObjectsActiveMaterial[i] = new Material("found" + i);
+            menu.hiddenObjectsActiveMaterial[i] = new Material();
         }
         menu.TutorialText1 = Make("TutorialText1", Vector3.zero).AddComponent<TextMeshPro>();
         menu.welcomeText = Hidden("WelcomeText", null);
@@ -135,7 +134,7 @@ public static class Host
         menu.entrance = Box("Entrance", new Vector3(0f, -1f, 3f), Vector3.one).GetComponent<BoxCollider>();
         menu.prize = Hidden("Prize", null);
         GameObject panel = Make("FadePanel", Vector3.zero);
-        panel.AddComponent<MeshRenderer>().sharedMaterial = new Material("fade");
+        panel.AddComponent<MeshRenderer>().sharedMaterial = new Material();
         menu.fadePanel = panel.AddComponent<FadePanelScript>();
     }
 
@@ -180,7 +179,7 @@ public static class Host
         block.AddComponent<PileScript>().otherPosition = new Vector3(-3f, 0f, 0f);
         GameObject body = Make("Korpus", new Vector3(10f, -3f, 0f));
         body.AddComponent<MeshRenderer>();
-        body.AddComponent<KorpusScript>().thisMaterial = new Material("korpus");
+        body.AddComponent<KorpusScript>().thisMaterial = new Material();
     }
 
     // Root (MirrorScript) with the physics stand and mirror, and the gaze holder with the visible

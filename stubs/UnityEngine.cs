@@ -73,7 +73,6 @@ namespace UnityEngine
         public string name => gameObject.name;
         public string tag { get => gameObject.tag; set => gameObject.tag = value; }
         public T GetComponent<T>() => gameObject.GetComponent<T>();
-        public T[] GetComponents<T>() => gameObject.GetComponents<T>();
 
         public T GetComponentInParent<T>()
         {
@@ -447,10 +446,8 @@ namespace UnityEngine
 
     public class Material
     {
-        public string name;
         public int renderQueue;
         public Color color;
-        public Material(string name) { this.name = name; }
     }
 
     public class Renderer : Component
