@@ -1,6 +1,5 @@
-// The start, doing Unity's part: a layout per scene for the stand-in's LoadLevel, with only the
-// objects and inspector values the scripts read; the player's gaze, as Unity's eye raycaster casts
-// it; and Main, one round from the menu through level 1 and back.
+// The start, in Unity's place: the scenes' layouts, the player's gaze, and in Main one round from
+// the menu through level 1 and back.
 using System;
 using System.Linq;
 using System.Reflection;

@@ -1,6 +1,5 @@
-// Stand-in for the Unity engine (UnityEngine), which no registry here serves. It does the engine's
-// part that the game's scripts rest on: objects and their lifecycle, frames and coroutines, the
-// maths, ray casts, PlayerPrefs and scene loading. Nothing is drawn and no sound is heard.
+// Stand-in for the Unity engine (UnityEngine), which no registry here serves: the engine's part that
+// the game's scripts rest on. Nothing is drawn and no sound is heard.
 using System;
 using System.Collections;
 using System.Collections.Generic;
@@ -142,10 +141,7 @@ namespace UnityEngine
         public WaitForSeconds(float seconds) { this.seconds = seconds; }
     }
 
-    /// <summary>
-    /// The stand-in's own player loop, Unity's part: the scene's objects, Step for one frame, and
-    /// the scene load that Application.LoadLevel asks for at the end of a frame.
-    /// </summary>
+    // The player loop: Step plays one frame, then loads the scene that LoadLevel asked for.
     public static class Engine
     {
         internal static readonly List<GameObject> objects = new List<GameObject>();

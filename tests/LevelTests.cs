@@ -1,6 +1,8 @@
 using System;
+using System.Globalization;
 using System.IO;
 using System.Linq;
+using System.Reflection;
 using UnityEngine;
 using VRStandardAssets.Utils;
 using Xunit;
@@ -32,6 +34,8 @@ public class LevelTests
         GraphicsMirrorScript mirror = Mirror("Mirr33");
         Assert.Equal(33, mirror.mirrornumber);
         Assert.Equal(new[] { new Vector3(0f, 0f, 45f), new Vector3(0f, 0f, 135f), new Vector3(0f, 0f, 90f) }, mirror.targetPosition);
+        CultureInfo.CurrentCulture = new CultureInfo("de-DE");
+        Assert.Equal(new Vector3(0.5f, 0f, 0f), mirror.getVector3("(0.5,0,0)"));
     }
 
     [Fact]
@@ -145,6 +149,9 @@ public class LevelTests
         Engine.Run(1.2f);
         Assert.Equal(new Vector3(-3f, 0f, 0f), GameObject.Find("Block").transform.position);
         Assert.Equal(12.45f, LineEnd(game, 1), 2);
+
+        foreach (string mirror in new[] { "Mirr8", "Mirr8", "Mirr8", "Mirr33" }) Host.Select(mirror);
+        Assert.Single(((Action)typeof(PileScript).GetField("StopMoving", BindingFlags.Instance | BindingFlags.NonPublic).GetValue(GameObject.Find("Block").GetComponent<PileScript>())).GetInvocationList());
     }
 
     [Fact]

@@ -1,5 +1,6 @@
 using System;
 using System.Collections;
+using System.Globalization;
 using UnityEngine;
 using DG.Tweening;
 using VRStandardAssets.Utils;
@@ -98,11 +99,11 @@ public class GraphicsMirrorScript : MonoBehaviour
     {
         // Expects a string like "(x,y,z)": the first and last characters are dropped, then three
         // comma-separated floats are parsed. Fewer than three parts throws; the parse uses the
-        // current culture.
+        // invariant culture.
         string[] temp = rString.Substring(1, rString.Length - 2).Split(',');
-        float x = float.Parse(temp[0]);
-        float y = float.Parse(temp[1]);
-        float z = float.Parse(temp[2]);
+        float x = float.Parse(temp[0], CultureInfo.InvariantCulture);
+        float y = float.Parse(temp[1], CultureInfo.InvariantCulture);
+        float z = float.Parse(temp[2], CultureInfo.InvariantCulture);
         Vector3 rValue = new Vector3(x, y, z);
         return rValue;
     }

@@ -240,6 +240,7 @@ private void Update()
                 // subscriptions when the same mirror is hit again.
                 if (gameCtrl.raycastedMirror[thisLaserCount] != null && currentNextMirror != gameCtrl.raycastedMirror[thisLaserCount])       //подписываемся на отражающее зеркало, пока не очистили лазеры
                 {
+                    if (currentNextMirror != null) currentNextMirror.StartMoving -= RecountAngles;
                     gameCtrl.raycastedMirror[thisLaserCount].StartMoving += RecountAngles;
                     prevthisLaserCount = gameCtrl.raycastedMirror[thisLaserCount].gameObject;
                     currentNextMirror = gameCtrl.raycastedMirror[thisLaserCount];
@@ -267,6 +268,8 @@ private void Update()
                 // Layer 25 objects must have a PileScript, because the length is tracked while the
                 // block moves.
                 activeBlock = hit.transform.gameObject.GetComponent<PileScript>();              // find which block is hit
+                activeBlock.StartMoving -= StartDetectingColliders;
+                activeBlock.StopMoving -= StopDetectingColliders;
                 activeBlock.StartMoving += StartDetectingColliders;					 // Calculate on every move of a block
                 activeBlock.StopMoving += StopDetectingColliders;							 // Stop Calculating                   
 
