@@ -104,8 +104,7 @@ public class GraphicsMirrorScript : MonoBehaviour
         float x = float.Parse(temp[0], CultureInfo.InvariantCulture);
         float y = float.Parse(temp[1], CultureInfo.InvariantCulture);
         float z = float.Parse(temp[2], CultureInfo.InvariantCulture);
-        Vector3 rValue = new Vector3(x, y, z);
-        return rValue;
+        return new Vector3(x, y, z);
     }
 
 
@@ -214,9 +213,7 @@ public class GraphicsMirrorScript : MonoBehaviour
     {
         podstavkaScript.RotationToZero();
         realMirrorScript.RotationToZero();
-        Vector3 v3 = Vector3.zero;
-        Vector3 myPos = Vector3.zero;
-        mirrorScript.ChangePhysicsMirrorRotation(v3, myPos);
+        mirrorScript.ChangePhysicsMirrorRotation(Vector3.zero, Vector3.zero);
     }
 
     private void SetupRotationSequence()

@@ -150,8 +150,7 @@ private void Update()
 
         public Vector3 LerpByDistance(Vector3 A, Vector3 B, float x)
         {
-            Vector3 P = x * Vector3.Normalize(B - A) + A;
-            return P;
+            return x * Vector3.Normalize(B - A) + A;
         }
 
 
