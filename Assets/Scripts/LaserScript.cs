@@ -207,7 +207,7 @@ private void Update()
         if (Physics.Raycast(startPoint, rayDir, out hit, Mathf.Infinity, reactOnEverything1))
         {
            
-            if (hit.transform.gameObject.layer == 31)
+            if (hit.transform.gameObject.layer == PhysicsMirrorLayer)
             {
                 if (mirrorDetected && isRecounting)
                 {
@@ -361,7 +361,7 @@ private void Update()
             hit = new RaycastHit();
             if (Physics.Raycast(transform.position, rayDir, out hit, Mathf.Infinity, reactOnEverything1))
             {
-                if (hit.transform.gameObject.layer == 31)
+                if (hit.transform.gameObject.layer == PhysicsMirrorLayer)
                 {
                     RecountAngles();
                     Debug.DrawRay(transform.position, rayDir, Color.red, 50f);
