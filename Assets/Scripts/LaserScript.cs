@@ -31,7 +31,7 @@ public class LaserScript : MonoBehaviour
 	
 		private GameObject gameCtrlObject;
         private GameController gameCtrl;
-        private GameObject prevthisLaserCount, prevPrevLaser2;
+        private GameObject nextMirrorObject, previousMirrorObject;
 
 
         private int layermask;
@@ -62,8 +62,8 @@ public class LaserScript : MonoBehaviour
         {
 		LaserInit();
             onMirror = true;
-            prevPrevLaser2 = this.gameObject;
-            prevthisLaserCount = this.gameObject;
+            previousMirrorObject = this.gameObject;
+            nextMirrorObject = this.gameObject;
             laserSound = GetComponent<AudioSource>();
             ScaleLaser();
         }
@@ -241,7 +241,7 @@ private void Update()
                 {
                     if (currentNextMirror != null) currentNextMirror.StartMoving -= RecountAngles;
                     gameCtrl.raycastedMirror[thisLaserCount].StartMoving += RecountAngles;
-                    prevthisLaserCount = gameCtrl.raycastedMirror[thisLaserCount].gameObject;
+                    nextMirrorObject = gameCtrl.raycastedMirror[thisLaserCount].gameObject;
                     currentNextMirror = gameCtrl.raycastedMirror[thisLaserCount];
                 }
                 rayDir = Vector3.Reflect((hit.point - startPoint).normalized, hit.normal);      //нового лазера
@@ -302,7 +302,7 @@ private void Update()
 
             if (gameCtrl.raycastedMirror[prev] != null && currentPreviousMirror != gameCtrl.raycastedMirror[prev])       //подписываемся на отражающее зеркало от предыдущего, пока не очистили лазеры
             {
-                prevPrevLaser2 = gameCtrl.raycastedMirror[prev].gameObject;
+                previousMirrorObject = gameCtrl.raycastedMirror[prev].gameObject;
                 gameCtrl.raycastedMirror[prev].StartMoving += StartDetectingColliders;
                 gameCtrl.raycastedMirror[prev].StopMoving += StopDetectingColliders;
                 currentPreviousMirror = gameCtrl.raycastedMirror[prev];
